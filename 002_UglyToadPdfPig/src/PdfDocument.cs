@@ -81,7 +81,7 @@ namespace UglyToad.PdfPig
                 throw new ArgumentOutOfRangeException(nameof(pageNumber), $"The document has {pages.Count} pages.");
             }
 
-            return new Page(pageNumber, pages[pageNumber - 1], Structure.TokenScanner);
+            return new Page(pages[pageNumber - 1], Structure.TokenScanner);
         }
 
         /// <summary>

@@ -46,9 +46,7 @@ namespace UglyToad.PdfPig.Tests
             Assert.True(structure.CrossReferenceTable.ObjectOffsets[structure.Trailer.Root].IsInObjectStream);
             Assert.Equal(new[] { AnnotationType.Other, AnnotationType.Other }, document.GetPage(1).GetAnnotations().Select(x => x.Type));
 
-            var page = document.GetPage(1).Dictionary;
-            page.TryGet(NameToken.Create("Contents"), out IndirectReferenceToken contents);
-            var stream = (StreamToken)structure.TokenScanner.Get(contents.Data).Data;
+            var stream = (StreamToken)structure.TokenScanner.Get(new IndirectReference(6, 0)).Data;
             Assert.Equal("BT /F1 12 Tf 10 10 Td (Hello) Tj ET", Encoding.ASCII.GetString(PdfExtensions.Decode(stream, structure.FilterProvider, structure.TokenScanner).Span));
         }
 

@@ -42,7 +42,7 @@ namespace UglyToad.PdfPig.Tests
             var original = Create();
             var builder = new PdfIncrementalUpdateBuilder(PdfDocument.Open(original));
             var added = builder.AddObject(new StringToken("added"));
-            builder.ReplaceObject(new IndirectReference(3, 0), new DictionaryToken(new System.Collections.Generic.Dictionary<NameToken, IToken> { { NameToken.Type, NameToken.Page } }).With(NameToken.Create("Rotate"), new NumericToken(90)));
+            builder.ReplaceObject(new IndirectReference(3, 0), new DictionaryToken(new System.Collections.Generic.Dictionary<NameToken, IToken> { { NameToken.Type, NameToken.Create("Page") } }).With(NameToken.Create("Rotate"), new NumericToken(90)));
             builder.AddEmbeddedFile("a.txt", Encoding.ASCII.GetBytes("hello"), new EmbeddedFileOptions { Description = "greeting" });
 
             var output = builder.Build();
@@ -51,7 +51,7 @@ namespace UglyToad.PdfPig.Tests
             var document = PdfDocument.Open(output);
             Assert.Equal(new[] { CrossReferenceType.Table, CrossReferenceType.Table }, document.Structure.CrossReferenceTable.Parts.Select(x => x.Type));
             Assert.Equal("added", ((StringToken)Get(document, added)).Data);
-            Assert.True(document.GetPage(1).Dictionary.ContainsKey(NameToken.Create("Rotate")));
+            Assert.True(((DictionaryToken)Get(document, new IndirectReferenceToken(new IndirectReference(3, 0)))).ContainsKey(NameToken.Create("Rotate")));
 
             var files = EmbeddedFiles(document);
             Assert.Equal("a.txt", ((StringToken)files[0]).Data);

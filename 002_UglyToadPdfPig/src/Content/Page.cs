@@ -10,22 +10,12 @@ namespace UglyToad.PdfPig.Content
     /// </summary>
     public sealed class Page
     {
+        private readonly DictionaryToken dictionary;
         private readonly IPdfTokenScanner scanner;
 
-        /// <summary>
-        /// The number of the page, from 1.
-        /// </summary>
-        public int Number { get; }
-
-        /// <summary>
-        /// The page dictionary.
-        /// </summary>
-        public DictionaryToken Dictionary { get; }
-
-        internal Page(int number, DictionaryToken dictionary, IPdfTokenScanner scanner)
+        internal Page(DictionaryToken dictionary, IPdfTokenScanner scanner)
         {
-            Number = number;
-            Dictionary = dictionary;
+            this.dictionary = dictionary;
             this.scanner = scanner;
         }
 
@@ -34,7 +24,7 @@ namespace UglyToad.PdfPig.Content
         /// </summary>
         public IEnumerable<Annotation> GetAnnotations()
         {
-            if (!(PdfDocument.Resolve(Dictionary, NameToken.Annots, scanner) is ArrayToken annotations))
+            if (!(PdfDocument.Resolve(dictionary, NameToken.Annots, scanner) is ArrayToken annotations))
             {
                 yield break;
             }

@@ -17,8 +17,5 @@ namespace UglyToad.PdfPig.Tokens
         {
             Data = data;
         }
-
-        /// <inheritdoc />
-        public override string ToString() => $"{Data} R";
     }
 }

@@ -130,9 +130,6 @@ namespace UglyToad.PdfPig.Tokens
         /// <summary>The name /P.</summary>
         public static readonly NameToken P = new NameToken("P");
 
-        /// <summary>The name /Page.</summary>
-        public static readonly NameToken Page = new NameToken("Page");
-
         /// <summary>The name /Pages.</summary>
         public static readonly NameToken Pages = new NameToken("Pages");
 

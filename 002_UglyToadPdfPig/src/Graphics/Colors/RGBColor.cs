@@ -34,8 +34,5 @@ namespace UglyToad.PdfPig.Graphics.Colors
             G = g;
             B = b;
         }
-
-        /// <inheritdoc />
-        public override string ToString() => $"RGB: ({R}, {G}, {B})";
     }
 }
