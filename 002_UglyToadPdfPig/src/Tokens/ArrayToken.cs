@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace UglyToad.PdfPig.Tokens
@@ -26,7 +25,7 @@ namespace UglyToad.PdfPig.Tokens
         /// </summary>
         public ArrayToken(IReadOnlyList<IToken> data)
         {
-            Data = data ?? throw new ArgumentNullException(nameof(data));
+            Data = data;
         }
     }
 }

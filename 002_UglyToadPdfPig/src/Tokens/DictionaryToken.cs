@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -22,11 +21,6 @@ namespace UglyToad.PdfPig.Tokens
         /// </summary>
         public DictionaryToken(IReadOnlyDictionary<NameToken, IToken> data)
         {
-            if (data == null)
-            {
-                throw new ArgumentNullException(nameof(data));
-            }
-
             Data = data.ToDictionary(x => x.Key.Data, x => x.Value);
         }
 

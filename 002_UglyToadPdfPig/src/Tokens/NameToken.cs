@@ -191,7 +191,7 @@ namespace UglyToad.PdfPig.Tokens
 
         private NameToken(string data)
         {
-            Data = data ?? throw new ArgumentNullException(nameof(data));
+            Data = data;
         }
 
         /// <summary>

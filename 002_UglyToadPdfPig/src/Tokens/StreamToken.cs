@@ -20,7 +20,7 @@ namespace UglyToad.PdfPig.Tokens
         /// </summary>
         public StreamToken(DictionaryToken streamDictionary, ReadOnlyMemory<byte> data)
         {
-            StreamDictionary = streamDictionary ?? throw new ArgumentNullException(nameof(streamDictionary));
+            StreamDictionary = streamDictionary;
             Data = data;
         }
     }

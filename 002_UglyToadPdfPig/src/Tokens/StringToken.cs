@@ -22,7 +22,7 @@ namespace UglyToad.PdfPig.Tokens
         /// </summary>
         public StringToken(string data, bool isUtf16 = false)
         {
-            Data = data ?? throw new ArgumentNullException(nameof(data));
+            Data = data;
             IsUtf16 = isUtf16;
         }
 
