@@ -27,14 +27,14 @@ namespace UglyToad.PdfPig.Tokenization
 
         private bool AtEnd => Position >= bytes.Length;
 
-        public static bool IsWhitespace(byte b) => b == 0 || b == 9 || b == 10 || b == 12 || b == 13 || b == 32;
+        private static bool IsWhitespace(byte b) => b == 0 || b == 9 || b == 10 || b == 12 || b == 13 || b == 32;
 
         private static bool IsDelimiter(byte b) => b == '(' || b == ')' || b == '<' || b == '>' || b == '['
             || b == ']' || b == '{' || b == '}' || b == '/' || b == '%';
 
         private static bool IsRegular(byte b) => !IsWhitespace(b) && !IsDelimiter(b);
 
-        public void SkipWhitespace()
+        private void SkipWhitespace()
         {
             while (!AtEnd)
             {
