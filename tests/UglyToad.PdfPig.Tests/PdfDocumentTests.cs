@@ -48,6 +48,19 @@ namespace UglyToad.PdfPig.Tests
 
             var stream = (StreamToken)structure.TokenScanner.Get(new IndirectReference(6, 0)).Data;
             Assert.Equal("BT /F1 12 Tf 10 10 Td (Hello) Tj ET", Encoding.ASCII.GetString(PdfExtensions.Decode(stream, structure.FilterProvider, structure.TokenScanner).Span));
+
+            // A hybrid file's table marks the objects of object streams free; its /XRefStm stream gives them.
+            var original = TestPdf.Data("objectstreams.pdf");
+            var offsets = structure.CrossReferenceTable.ObjectOffsets;
+            var table = $"xref\n0 8\n0000000000 65535 f\r\n{offsets[new IndirectReference(1, 0)].Value:D10} 00000 n\r\n"
+                + string.Concat(Enumerable.Repeat("0000000000 65535 f\r\n", 4))
+                + $"{offsets[new IndirectReference(6, 0)].Value:D10} 00000 n\r\n{offsets[new IndirectReference(7, 0)].Value:D10} 00000 n\r\n"
+                + $"trailer\n<< /Size 8 /Root 2 0 R /XRefStm {offsets[new IndirectReference(7, 0)].Value} >>\nstartxref\n{original.Length}\n%%EOF\n";
+            var hybrid = PdfDocument.Open(original.Concat(Encoding.ASCII.GetBytes(table)).ToArray());
+
+            Assert.Equal(new[] { CrossReferenceType.Table, CrossReferenceType.Stream }, hybrid.Structure.CrossReferenceTable.Parts.Select(x => x.Type));
+            Assert.False(hybrid.Structure.CrossReferenceTable.IsBruteForced);
+            Assert.Equal(2, hybrid.GetPage(1).GetAnnotations().Count());
         }
 
         [Fact]

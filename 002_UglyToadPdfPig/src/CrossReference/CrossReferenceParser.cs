@@ -41,10 +41,16 @@ namespace UglyToad.PdfPig.CrossReference
             var locations = new Dictionary<IndirectReference, XrefLocation>();
             var seen = new HashSet<long>();
 
-            // An object number is taken from the newest section that lists it, used or free.
+            // An object number is taken from the newest section that lists it, used or free. A
+            // section's free entries count once the section is read, with its /XRefStm stream if any.
+            var free = new List<long>();
             void Add(long number, int generation, XrefLocation? location)
             {
-                if (seen.Add(number) && location.HasValue)
+                if (!location.HasValue)
+                {
+                    free.Add(number);
+                }
+                else if (seen.Add(number))
                 {
                     locations[new IndirectReference(number, generation)] = location.Value;
                 }
@@ -62,6 +68,9 @@ namespace UglyToad.PdfPig.CrossReference
                 {
                     parts.Add(ReadSection(bytes, stream.Long, Add));
                 }
+
+                seen.UnionWith(free);
+                free.Clear();
 
                 offset = part.Dictionary.TryGet(NameToken.Prev, out NumericToken previous) ? previous.Long : null;
             }
