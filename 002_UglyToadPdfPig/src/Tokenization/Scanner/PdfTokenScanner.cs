@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Filters;
@@ -14,8 +15,9 @@ namespace UglyToad.PdfPig.Tokenization.Scanner
         private readonly ReadOnlyMemory<byte> bytes;
         private readonly IReadOnlyDictionary<IndirectReference, XrefLocation> locations;
         private readonly ILookupFilterProvider filterProvider;
-        private readonly Dictionary<IndirectReference, ObjectToken> objects = new Dictionary<IndirectReference, ObjectToken>();
-        private readonly Dictionary<long, IReadOnlyList<IToken>> objectStreams = new Dictionary<long, IReadOnlyList<IToken>>();
+        // Concurrent, since artworks that share the scanner may be read from several threads.
+        private readonly ConcurrentDictionary<IndirectReference, ObjectToken> objects = new ConcurrentDictionary<IndirectReference, ObjectToken>();
+        private readonly ConcurrentDictionary<long, IReadOnlyList<IToken>> objectStreams = new ConcurrentDictionary<long, IReadOnlyList<IToken>>();
 
         public PdfTokenScanner(ReadOnlyMemory<byte> bytes, IReadOnlyDictionary<IndirectReference, XrefLocation> locations, ILookupFilterProvider filterProvider)
         {
