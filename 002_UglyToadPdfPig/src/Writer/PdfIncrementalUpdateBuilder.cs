@@ -13,7 +13,7 @@ using UglyToad.PdfPig.Tokens;
 namespace UglyToad.PdfPig.Writer
 {
     /// <summary>
-    /// Writes incremental updates to a parsed <see cref="T:UglyToad.PdfPig.PdfDocument"/>.
+    /// Writes incremental updates to a parsed <see cref="PdfDocument"/>.
     /// </summary>
     public sealed class PdfIncrementalUpdateBuilder
     {
@@ -53,7 +53,7 @@ namespace UglyToad.PdfPig.Writer
                 .Max(x => (long?)x.ObjectNumber)
                 .GetValueOrDefault();
 
-            nextObjectNumber = Math.Max(Math.Max(declaredSize, (long)structure.Trailer.Size), highestObjectNumber + 1);
+            nextObjectNumber = Math.Max(Math.Max(declaredSize, structure.Trailer.Size), highestObjectNumber + 1);
         }
 
         public IndirectReferenceToken AddObject(IToken token)
@@ -209,12 +209,12 @@ namespace UglyToad.PdfPig.Writer
             // Embedded files are refused only when the metadata declares a PDF/A part other than
             // 3. Metadata that is missing or cannot be read is treated as not PDF/A.
             var pdfAPart = GetPdfAPart(catalog, result);
-            if (pdfAPart.HasValue && pdfAPart.GetValueOrDefault() != 3)
+            if (pdfAPart.HasValue && pdfAPart != 3)
             {
                 throw new NotSupportedException($"Embedded files are only supported for PDF/A-3, not for PDF/A-{pdfAPart}.");
             }
 
-            var isPdfA3 = pdfAPart.GetValueOrDefault() == 3;
+            var isPdfA3 = pdfAPart == 3;
 
             var added = new List<(StringToken Name, IndirectReferenceToken FileSpecification)>();
             // Object numbers are handed out from a local counter, as a stream and its file
