@@ -296,7 +296,7 @@ namespace UglyToad.PdfPig.Writer
 
             for (var i = 0; i < added.Count; i++)
             {
-                var key = reusedKeys[i] ?? (useUtf16 ? EmbeddedFileFactory.ToUtf16(added[i].Name) : (IToken)added[i].Name);
+                var key = reusedKeys[i] ?? (useUtf16 ? EmbeddedFileFactory.ToUtf16(added[i].Name) : added[i].Name);
                 entries.Add((key, added[i].FileSpecification));
             }
 
